@@ -1,0 +1,523 @@
+using System;
+using Microsoft.VisualC;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Assigns *_Val into every 104-byte slot of [_First, _Last). _Last is exclusive, so an equal
+	/// pair writes nothing. The stride equals MiaouMsg's declared Size = 104, so both pointers must
+	/// lie in the same MiaouMsg array.
+	/// </summary>
+	internal unsafe static void FillMessageRange(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Val)
+	{
+		while ((_First != _Last))
+		{
+			CopyMsg(_First, (MiaouMsg*)_Val);
+			_First = (MiaouMsg*)((byte*)_First + 104);
+		}
+	}
+	
+	/// <summary>
+	/// Returns a default tag and never reads its argument.
+	/// </summary>
+	internal unsafe static std._Undefined_move_tag GetMoveTag(MiaouMsg** static_object)
+	{
+		std._Undefined_move_tag local1 = new std._Undefined_move_tag(); local1 = default(std._Undefined_move_tag);
+		
+		return local1;
+	}
+	
+	internal unsafe static void ConstructMessage(std.NativeAllocator* static_object, MiaouMsg* _Ptr, MiaouMsg* _Val)
+	{
+		axj((MiaouMsg*)_Ptr, (MiaouMsg*)_Val);
+	}
+	
+	/// <summary>
+	/// Takes the first 32-bit word at _It as the element address, which holds only where pointers
+	/// are 4 bytes wide.
+	/// </summary>
+	internal unsafe static MiaouMsg* DereferenceIterator(MiaouMsg** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	{
+		MiaouMsg* local1 = (MiaouMsg*)0;
+		
+		local1 = (MiaouMsg*)*(int*)_It;
+		return local1;
+	}
+	
+	/// <summary>
+	/// Copies forward one 104-byte record at a time and returns the slot just past the last one
+	/// written. If the ranges overlap, _Dest must not lie after _First, or records are overwritten
+	/// before they are read.
+	/// </summary>
+	internal unsafe static MiaouMsg* CopyMessages(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+	{
+		while ((_First != _Last))
+		{
+			CopyMsg(_Dest, (MiaouMsg*)_First);
+			_First = (MiaouMsg*)((byte*)_First + 104);
+			_Dest = (MiaouMsg*)((byte*)_Dest + 104);
+		}
+		
+		MiaouMsg* local1 = (MiaouMsg*)0;
+		
+		local1 = (MiaouMsg*)_Dest;
+		return local1;
+	}
+	
+	internal unsafe static MiaouMsg* CopyMessagesChecked(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Dest, std.NativeAllocator* _Al, std._Undefined_move_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+	{
+		MiaouMsg* local1 = (MiaouMsg*)0;
+		
+		local1 = (MiaouMsg*)axk((MiaouMsg*)_First, (MiaouMsg*)_Last, (MiaouMsg*)_Dest, (std.NativeAllocator*)_Al);
+		return local1;
+	}
+	
+	/// <summary>
+	/// Walks down from the exclusive ends _Last and _Dest. This lets an overlapping destination
+	/// that lies after the source be filled without clobbering unread records. Returns the lowest
+	/// slot written, or _Dest itself for an empty range.
+	/// </summary>
+	internal unsafe static MiaouMsg* CopyMessagesBackward(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+	{
+		MiaouMsg* local1 = (MiaouMsg*)0;
+		
+		while (_First != _Last)
+		{
+			_Last = (MiaouMsg*)((byte*)_Last - 104);
+			_Dest = (MiaouMsg*)((byte*)_Dest - 104);
+			CopyMsg(_Dest, (MiaouMsg*)_Last);
+		}
+		
+		local1 = (MiaouMsg*)_Dest;
+		return local1;
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool GetMessageFlag(MiaouMsg* self)
+	{
+		bool local1 = new bool(); local1 = default(bool);
+		
+		// Each field below is read at a fixed byte offset into the 104-byte native record, so the
+		// offsets must change together with that layout.
+		local1 = *((byte*)self + 100) != 0;
+		return local1;
+	}
+	
+	internal unsafe static MiaouMsgType.Value GetMessageType(MiaouMsg* self)
+	{
+		MiaouMsgType.Value local1 = new MiaouMsgType.Value(); local1 = default(MiaouMsgType.Value);
+		
+		local1 = unchecked((MiaouMsgType.Value)(*(int*)((byte*)self + 8)));
+		return (MiaouMsgType.Value)local1;
+	}
+	
+	/// <summary>
+	/// Three 28-byte NativeString fields sit back to back: sender at 12, room at 40 (12 + 28) and
+	/// text at 68 (40 + 28). They end at 96, where the sequence int starts.
+	/// </summary>
+	internal unsafe static std.NativeString* GetMessageSenderName(MiaouMsg* self)
+	{
+		std.NativeString* local1 = (std.NativeString*)0;
+		
+		local1 = (std.NativeString*)((byte*)self + 12);
+		return local1;
+	}
+	
+	internal unsafe static std.NativeString* GetMessageRoomName(MiaouMsg* self)
+	{
+		std.NativeString* local1 = (std.NativeString*)0;
+		
+		local1 = (std.NativeString*)((byte*)self + 40);
+		return local1;
+	}
+	
+	internal unsafe static std.NativeString* GetMessageText(MiaouMsg* self)
+	{
+		std.NativeString* local1 = (std.NativeString*)0;
+		
+		local1 = (std.NativeString*)((byte*)self + 68);
+		return local1;
+	}
+	
+	internal unsafe static int GetMessageSequence(MiaouMsg* self)
+	{
+		int local1 = new int(); local1 = default(int);
+		
+		local1 = *(int*)((byte*)self + 96);
+		return local1;
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsRoomHidden(CSipRoom* self)
+	{
+		bool local1 = new bool(); local1 = default(bool);
+		
+		local1 = *((byte*)self + 48) != 0;
+		return local1;
+	}
+	
+	/// <summary>
+	/// Shares the byte at 48 with IsRoomHidden. The result is true only when that byte is set and
+	/// azt returns false for the string at 52.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool RoomRequiresPassword(CSipRoom* self)
+	{
+		int local1 = 0;
+		
+		if (*((byte*)self + 48) != 0)
+		{
+			if (!azt((std.NativeString*)((byte*)self + 52)))
+			{
+				local1 = 1;
+			}
+			else
+			{
+				local1 = 0;
+			}
+		}
+		else
+		{
+			local1 = 0;
+		}
+		
+		bool local2 = new bool(); local2 = default(bool);
+		
+		local2 = local1 != 0;
+		return local2;
+	}
+	
+	internal unsafe static std.NativeString* GetRoomPassword(CSipRoom* self)
+	{
+		std.NativeString* local1 = (std.NativeString*)0;
+		
+		local1 = (std.NativeString*)((byte*)self + 52);
+		return local1;
+	}
+	
+	internal unsafe static void SetRoomPassword(CSipRoom* self, std.NativeString* pw)
+	{
+		azr((std.NativeString*)((byte*)self + 52), pw);
+	}
+	
+	internal unsafe static std.NativeString* GetRoomListTitle(CSipRoomList* self)
+	{
+		std.NativeString* local1 = (std.NativeString*)0;
+		
+		local1 = (std.NativeString*)((byte*)self + 120);
+		return local1;
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsUserActive(CSipUser* self)
+	{
+		bool local1 = new bool(); local1 = default(bool);
+		
+		// IsUserStatusOnline compares this same int at offset 40 directly with 1 instead of going
+		// through IsUserStatusValid.
+		local1 = IsUserStatusValid(unchecked((UserStatus.Value)(*(int*)((byte*)self + 40))));
+		return local1;
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsUserStatusOnline(CSipUser* self)
+	{
+		int local1 = 0;
+		
+		if (*(int*)((byte*)self + 40) == 1)
+		{
+			local1 = 1;
+		}
+		else
+		{
+			local1 = 0;
+		}
+		
+		bool local2 = new bool(); local2 = default(bool);
+		
+		local2 = local1 != 0;
+		return local2;
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsUserIgnored(CSipUser* self)
+	{
+		bool local1 = new bool(); local1 = default(bool);
+		
+		local1 = *((byte*)self + 128) != 0;
+		return local1;
+	}
+	
+	internal unsafe static int SendMessage(HWND__* hWnd, uint Msg, uint wParam, int lParam)
+	{
+		int local1 = 0;
+		
+		local1 = SendMessageW((HWND__*)hWnd, (uint)Msg, (uint)wParam, (int)lParam);
+		return local1;
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsShellConnected(CSipShell* self)
+	{
+		bool local1 = new bool(); local1 = default(bool);
+		
+		local1 = *((byte*)self + 344) != 0;
+		return local1;
+	}
+	
+	/// <summary>
+	/// User, password, tag and name strings sit at 232, 260, 288 and 316, one 28-byte NativeString
+	/// apart.
+	/// </summary>
+	internal unsafe static void SetShellCredentials(CSipShell* self, std.NativeString* user, std.NativeString* pass)
+	{
+		azr((std.NativeString*)((byte*)self + 232), user);
+		azr((std.NativeString*)((byte*)self + 260), pass);
+	}
+	
+	internal unsafe static void SetShellTag(CSipShell* self, std.NativeString* tag)
+	{
+		azr((std.NativeString*)((byte*)self + 288), tag);
+	}
+	
+	internal unsafe static void SetShellName(CSipShell* self, std.NativeString* name)
+	{
+		azr((std.NativeString*)((byte*)self + 316), name);
+	}
+	
+	internal unsafe static CSipRoomList* GetShellRoomList(CSipShell* self)
+	{
+		CSipRoomList* local1 = (CSipRoomList*)0;
+		
+		local1 = (CSipRoomList*)((byte*)self + 348);
+		return local1;
+	}
+	
+	internal unsafe static CSipUserList* GetShellUserList(CSipShell* self)
+	{
+		CSipUserList* local1 = (CSipUserList*)0;
+		
+		local1 = (CSipUserList*)((byte*)self + 496);
+		return local1;
+	}
+	
+	internal unsafe static CSipRoom* FindShellRoom(CSipShell* self, std.NativeString* roomName)
+	{
+		CSipRoom* local1 = (CSipRoom*)0;
+		
+		local1 = (CSipRoom*)bgh((CSipRoomList*)((byte*)self + 348), (std.NativeString*)roomName);
+		return local1;
+	}
+	
+	/// <summary>
+	/// The uint is stored bit for bit, so periods above int.MaxValue land in the native int as
+	/// negative values.
+	/// </summary>
+	internal unsafe static void SetShellPeriod(CSipShell* self, uint period)
+	{
+		*(int*)((byte*)self + 796) = unchecked((int)period);
+	}
+	
+	internal unsafe static void SetShellFilePath(CSipShellMiaou* self, CFilePath* path)
+	{
+		bev((CFilePath*)((byte*)self + 996), path);
+	}
+	
+	internal unsafe static MiaouMsgStash* GetShellMessageStash(CSipShellMiaou* self)
+	{
+		MiaouMsgStash* local1 = (MiaouMsgStash*)0;
+		
+		local1 = (MiaouMsgStash*)((byte*)self + 952);
+		return local1;
+	}
+	
+	/// <summary>
+	/// The flag bytes are online at 984, busy at 985 and away at 986, which is not the order of
+	/// these setters.
+	/// </summary>
+	internal unsafe static void SetShellMiaouOnlineFlag(CSipShellMiaou* self, [MarshalAs(UnmanagedType.U1)] bool on)
+	{
+		*((byte*)self + 984) = (on ? (byte)1 : (byte)0);
+	}
+	
+	internal unsafe static void SetShellMiaouAwayFlag(CSipShellMiaou* self, [MarshalAs(UnmanagedType.U1)] bool on)
+	{
+		*((byte*)self + 986) = (on ? (byte)1 : (byte)0);
+	}
+	
+	internal unsafe static void SetShellMiaouBusyFlag(CSipShellMiaou* self, [MarshalAs(UnmanagedType.U1)] bool on)
+	{
+		*((byte*)self + 985) = (on ? (byte)1 : (byte)0);
+	}
+	
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsShellMiaouBusyFlag(CSipShellMiaou* self)
+	{
+		bool local1 = new bool(); local1 = default(bool);
+		
+		local1 = *((byte*)self + 985) != 0;
+		return local1;
+	}
+	
+	/// <summary>
+	/// Returns the UTF-16 length of _count input bytes plus one for a terminator, i.e. the buffer
+	/// size in chars. For example, 5 bytes that convert to 5 chars give 6. Counts above
+	/// int.MaxValue are rejected because the API takes an int.
+	/// </summary>
+	internal unsafe static uint GetWideLength(sbyte* _str, uint _count)
+	{
+		uint local1 = 0;
+		
+		local1 = 0;
+		if (_count > 2147483647)
+		{
+			throw new ArgumentOutOfRangeException("Size of string exceeds INT_MAX.");
+		}
+		
+		local1 = (uint)MultiByteToWideChar((uint)3, (uint)0, (sbyte*)_str, (int)_count, (char*)0, (int)0);
+		// A zero result counts as failure only when there was input, so an empty source yields 1.
+		if (local1 == 0 && _count != 0)
+		{
+			throw new ArgumentException("Conversion from MultiByte to WideChar failed.  Please check the content of the string and/or locale settings.");
+		}
+		
+		local1 += 1;
+		uint local2 = new uint(); local2 = default(uint);
+		
+		local2 = local1;
+		return local2;
+	}
+	
+	/// <summary>
+	/// _size is in chars and must leave room for the terminator. A result equal to or larger than
+	/// _size throws, and zero chars is accepted only when _size is 1.
+	/// </summary>
+	internal unsafe static void ConvertToWide(char* _dest, uint _size, sbyte* _src, uint _count)
+	{
+		if (_size > 2147483647 || _count > 2147483647)
+		{
+			throw new ArgumentOutOfRangeException("Size of string exceeds INT_MAX.");
+		}
+		
+		uint local1 = (uint)MultiByteToWideChar((uint)3, (uint)0, (sbyte*)_src, (int)_count, (char*)_dest, (int)_size);
+		if (local1 >= _size || (local1 == 0 && _size != 1))
+		{
+			throw new ArgumentException("Conversion from MultiByte to WideChar failed.  Please check the content of the string and/or locale settings.");
+		}
+		
+		*(short*)((byte*)_dest + (local1 << 1)) = (short)0;
+	}
+	
+	internal unsafe static string ToManagedString(std.NativeString* _from_obj)
+	{
+		string local1 = null;
+		
+		local1 = ays(azk(_from_obj), bfm(_from_obj));
+		return local1;
+	}
+	
+	internal unsafe static std.SizedContainer.const_iterator* GetVectorBegin(std.SizedContainer* self, std.SizedContainer.const_iterator* _Result)
+	{
+		std.SizedContainer.const_iterator* local1 = (std.SizedContainer.const_iterator*)0;
+		
+		// Fills the caller-owned _Result and returns that same pointer. GetVectorEnd does the same
+		// with the word at offset 24.
+		alz((std.SizedContainer.const_iterator*)_Result, *(int*)aju(self), (std.SizedContainer*)self);
+		local1 = _Result;
+		return local1;
+	}
+	
+	internal unsafe static std.SizedContainer.const_iterator* GetVectorEnd(std.SizedContainer* self, std.SizedContainer.const_iterator* _Result)
+	{
+		std.SizedContainer.const_iterator* local1 = (std.SizedContainer.const_iterator*)0;
+		
+		alz((std.SizedContainer.const_iterator*)_Result, *(int*)((byte*)self + 24), (std.SizedContainer*)self);
+		local1 = _Result;
+		return local1;
+	}
+	
+	internal unsafe static std.TreeMap.const_iterator* GetDequeBegin(std.TreeMap* self, std.TreeMap.const_iterator* _Result)
+	{
+		std.TreeMap.const_iterator* local1 = (std.TreeMap.const_iterator*)0;
+		
+		amf((std.TreeMap.const_iterator*)_Result, *(int*)akg(self), (std.TreeMap*)self);
+		local1 = _Result;
+		return local1;
+	}
+	
+	/// <summary>
+	/// std.ln holds a single char pointer in its first 4 bytes.
+	/// </summary>
+	internal unsafe static std.ln* SetCharBufferPointer(std.ln* self, char* _Ptr)
+	{
+		*(int*)self = (int)_Ptr;
+		return (std.ln*)self;
+	}
+	
+	internal unsafe static void FreeCharBuffer(std.ln* self)
+	{
+		// Leaves the stored pointer in place, so the buffer must not be read or freed through it
+		// again.
+		delete(*(int*)self);
+	}
+	
+	internal unsafe static char* GetCharBufferPointer(std.ln* self)
+	{
+		char* local1 = (char*)0;
+		
+		local1 = (char*)*(int*)self;
+		return local1;
+	}
+	
+	internal unsafe static std.RoomSlot* GetIteratorElement(std.SizedContainer.const_iterator* self)
+	{
+		std.RoomSlot* local1 = (std.RoomSlot*)0;
+		
+		local1 = (std.RoomSlot*)GetCheckedIteratorElement((std.SizedContainer.const_iterator*)self);
+		return (std.RoomSlot*)local1;
+	}
+	
+	/// <summary>
+	/// Calls _invalid_parameter_noinfo rather than throwing. This happens for an invalid iterator,
+	/// or for one whose position equals the container's end word at offset 24.
+	/// </summary>
+	internal unsafe static std.RoomSlot* GetCheckedIteratorElement(std.SizedContainer.const_iterator* self)
+	{
+		if (!IsIteratorValid((std._Iterator_base_aux*)self))
+		{
+			_invalid_parameter_noinfo();
+		}
+		
+		if (*(int*)((byte*)self + 4) == *(int*)((byte*)auj((std._Iterator_base_aux*)self) + 24))
+		{
+			_invalid_parameter_noinfo();
+		}
+		
+		std.RoomSlot* local1 = (std.RoomSlot*)0;
+		
+		local1 = (std.RoomSlot*)amz(*(int*)((byte*)self + 4));
+		return (std.RoomSlot*)local1;
+	}
+	
+	/// <summary>
+	/// Only the listed ShellEvent values return true; every other value returns false.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsShellEventRelevant(ShellEvent.Value v)
+	{
+		switch (v)
+		{
+			case ShellEvent.Value.ePageEvent:
+			case ShellEvent.Value.eLogoutComplete:
+			case ShellEvent.Value.ePageCreationFailed:
+			case ShellEvent.Value.eOperatorRequestError:
+			case ShellEvent.Value.eUserFlagsChange:
+			case ShellEvent.Value.eUsageError:
+				return true;
+		}
+		
+		return false;
+	}
+}

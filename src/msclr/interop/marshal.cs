@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace msclr.interop
+{
+    internal class context_node_base
+    {
+        public static bool _Needs_Context = true;
+
+        public context_node_base()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Owns the objects created during a marshaling scope and disposes each IDisposable one in it
+    /// when the context is disposed. Entries that are not IDisposable are skipped.
+    /// </summary>
+    internal class marshal_context : IDisposable
+    {
+        internal readonly LinkedList<object> _clean_up_list = new LinkedList<object>();
+
+        public marshal_context()
+        {
+        }
+
+        private void DisposeCleanUpList()
+        {
+            // --- perform user cleanup actions
+            foreach (object o in _clean_up_list)
+            {
+                IDisposable disposable = o as IDisposable;
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Cleanup runs only on an explicit Dispose; this class has no finalizer, so the disposing
+        /// false path does nothing.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DisposeCleanUpList();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+
+    internal class NativeByteBuffer : context_node_base, IDisposable
+    {
+        private unsafe sbyte* _ptr;
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        /// <summary>
+        /// Skips the free when no buffer was ever attached.
+        /// </summary>
+        private unsafe void Release()
+        {
+            if (_ptr != null)
+            {
+                Module1.FreeNativeBuffer((void*)_ptr);
+            }
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+
+    internal class MarshaledUnicodeString : context_node_base, IDisposable
+    {
+        private IntPtr _ip;
+
+        /// <summary>
+        /// Copies the string into unmanaged UTF-16 memory and hands its pointer back through
+        /// _to_object. The pointer stays valid only until this object is disposed.
+        /// </summary>
+        public unsafe MarshaledUnicodeString(char** _to_object, string _from_object)
+        {
+            _ip = Marshal.StringToHGlobalUni(_from_object);
+            *_to_object = (char*)_ip.ToPointer();
+        }
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        /// <summary>
+        /// The HGlobal block is freed on both dispose paths, so the native side must stop using the
+        /// pointer before disposal.
+        /// </summary>
+        private void Release()
+        {
+            if (_ip != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(_ip);
+            }
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
