@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// Sequential layout keeps this field order for code reading it by pointer.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-public unsafe struct MiaouMsg{
+public unsafe struct MiaouMsgLayout{
 	public int unread, date;
 	public sbyte* from, to, content;
 }

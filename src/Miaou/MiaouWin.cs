@@ -277,7 +277,7 @@ namespace Miaou
         /// </summary>
         private unsafe void ScaleUserBox()
         {
-            CSipUserList* userList = Module1.GetUserList((CSipShell*)mCSipShell);
+            CSipUserList* userList = global::Module1.GetShellUserList((CSipShell*)mCSipShell);
             int numUsers;
             // Reads the list size at byte offset 4 of the native user list; this offset must match
             // the native layout.

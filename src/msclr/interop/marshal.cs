@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace msclr.interop
 {
@@ -23,6 +24,17 @@ namespace msclr.interop
 
         public marshal_context()
         {
+        }
+
+        /// <summary>
+        /// Returns a NativeString holding the string's UTF-8 text, valid until this context is
+        /// disposed.
+        /// </summary>
+        public unsafe std.NativeString* marshal_as(string _from_object)
+        {
+            sbyte* result;
+            _clean_up_list.AddLast(new NativeByteBuffer(&result, _from_object));
+            return (std.NativeString*)result;
         }
 
         private void DisposeCleanUpList()
@@ -60,6 +72,22 @@ namespace msclr.interop
     internal class NativeByteBuffer : context_node_base, IDisposable
     {
         private unsafe sbyte* _ptr;
+
+        /// <summary>
+        /// Copies the string into one unmanaged block: a 28-byte NativeString header whose text
+        /// pointer and length describe the NUL-terminated UTF-8 bytes that follow it. The block's
+        /// address goes back through _to_object and stays valid until this object is disposed.
+        /// </summary>
+        public unsafe NativeByteBuffer(sbyte** _to_object, string _from_object)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(_from_object);
+            _ptr = (sbyte*)Marshal.AllocHGlobal(28 + bytes.Length + 1);
+            Marshal.Copy(bytes, 0, (IntPtr)(_ptr + 28), bytes.Length);
+            _ptr[28 + bytes.Length] = 0;
+            *(sbyte**)_ptr = _ptr + 28;
+            *(int*)(_ptr + 8) = bytes.Length;
+            *_to_object = _ptr;
+        }
 
         private void Destroy()
         {
