@@ -160,7 +160,7 @@ internal partial class Module1
 	
 	/// <summary>
 	/// Shares the byte at 48 with IsRoomHidden. The result is true only when that byte is set and
-	/// azt returns false for the string at 52.
+	/// azt returns true for the string at 52, i.e. no password is stored for the room yet.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool RoomRequiresPassword(CSipRoom* self)
@@ -169,7 +169,7 @@ internal partial class Module1
 		
 		if (*((byte*)self + 48) != 0)
 		{
-			if (!azt((std.NativeString*)((byte*)self + 52)))
+			if (azt((std.NativeString*)((byte*)self + 52)))
 			{
 				local1 = 1;
 			}

@@ -494,6 +494,7 @@ namespace Miaou
                     Module1.SetAutoRoomInfo(mCSipShell, mOptions.mAutoRoomInfo);
                     Module1.SetUseCsFont(mCSipShell, mOptions.mUseCsFont);
                     Module1.SetEnableSounds(mCSipShell, mOptions.mEnableSounds);
+                    mUseCsfCheckBox.Checked = mOptions.mUseCsFont;
                     UpdateHistory(true);
                 }
             }

@@ -110,6 +110,9 @@ namespace Miaou
                         EnterRoom(mOptions.mStartRoom);
                     }
                     break;
+                case ShellEvent.Value.eOperatorRequestError:
+                    UpdateRoomList();
+                    break;
                 case ShellEvent.Value.eUserFlagsChange:
                     mCkBxPrivating.Visible = false;
                     mTxBxPrivating.Visible = false;

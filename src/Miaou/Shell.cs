@@ -149,10 +149,14 @@ namespace Miaou
             try
             {
                 int colon = addrPort.LastIndexOf(':');
-                if (!client.ConnectAsync(addrPort.Substring(0, colon), int.Parse(addrPort.Substring(colon + 1))).Wait(ConnectTimeout))
+                // Not ConnectAsync: waiting on its task here would block the continuation it
+                // posts back to this (the window's) thread.
+                IAsyncResult connecting = client.BeginConnect(addrPort.Substring(0, colon), int.Parse(addrPort.Substring(colon + 1)), null, null);
+                if (!connecting.AsyncWaitHandle.WaitOne(ConnectTimeout))
                 {
                     throw new TimeoutException("no answer");
                 }
+                client.EndConnect(connecting);
             }
             catch (Exception e)
             {
