@@ -77,6 +77,10 @@ public class CsServer
         catch (SocketException)
         {
         }
+        catch (InvalidOperationException)
+        {
+            // Stopped between two accepts.
+        }
     }
 
     private void Serve(TcpClient tcp)
