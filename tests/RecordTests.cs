@@ -35,6 +35,17 @@ namespace Miaou.Tests
             Assert.True(global::Module1.azt(text));
             Assert.True(global::Module1.azk(text) == null);
             Assert.Equal("", global::Module1.ToManagedString(text));
+
+            // Disposing twice, as IDisposable allows, frees each block once.
+            char* wide;
+            MarshaledUnicodeString unicode = new MarshaledUnicodeString(&wide, "héllo");
+            Assert.Equal("héllo", new string(wide));
+            unicode.Dispose();
+            unicode.Dispose();
+            marshal_context twice = new marshal_context();
+            twice.marshal_as("héllo");
+            twice.Dispose();
+            twice.Dispose();
         }
 
         private static global::MiaouMsg* Slot(byte* records, int index)

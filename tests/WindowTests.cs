@@ -92,6 +92,8 @@ namespace Miaou.Tests
             Open(Options());
             Call(Win, "HistoryBox_LinkClicked", null, new LinkClickedEventArgs("file:///etc/passwd"));
             Assert.Null(Control<object>("mSystemProcessForHotlinks"));
+            // A web link that no program here can open leaves the window running.
+            Call(Win, "HistoryBox_LinkClicked", null, new LinkClickedEventArgs("www.example.org"));
         }
 
         [Fact]

@@ -354,6 +354,9 @@ namespace Miaou
 				mOptions.mFontSize = theFont.Size;
 				mOptions.mFontStyle = (int)theFont.Style;
 			}		
+			fontDlg.Dispose();
+			if (newFont != null)
+				newFont.Dispose();
 		}
 		//
 		// User input validation functions:

@@ -40,6 +40,10 @@ namespace Miaou
             {
                 components.Dispose();
             }
+            if (mSystemProcessForHotlinks != null)
+            {
+                mSystemProcessForHotlinks.Dispose();
+            }
         }
 
         private void InitializeComponent()
@@ -309,9 +313,7 @@ namespace Miaou
 
                 Point progressLocation = mProgressBar1.Location;
                 Point userLocation = mUserListBox.Location;
-                // Uses the user box height from before this resize, so the history height lags one
-                // call behind a change in user count.
-                int historyHeight = progressLocation.Y - 5 - (userLocation.Y + mUserListBox.Height + 5);
+                int historyHeight = progressLocation.Y - 5 - (userLocation.Y + userBoxHeight + 5);
 
                 userBounds.Height = userBoxHeight;
                 userBounds.Width = formBounds.Width - 25;
@@ -443,7 +445,18 @@ namespace Miaou
             Uri link;
             if (TryGetWebLink(e.LinkText, out link))
             {
-                mSystemProcessForHotlinks = System.Diagnostics.Process.Start(link.AbsoluteUri);
+                if (mSystemProcessForHotlinks != null)
+                {
+                    mSystemProcessForHotlinks.Dispose();
+                }
+                try
+                {
+                    mSystemProcessForHotlinks = System.Diagnostics.Process.Start(link.AbsoluteUri);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // No program here opens the link; the window stays open.
+                }
             }
         }
 

@@ -95,13 +95,14 @@ namespace msclr.interop
         }
 
         /// <summary>
-        /// Skips the free when no buffer was ever attached.
+        /// Skips the free when no buffer is attached: never, or already freed by an earlier Dispose.
         /// </summary>
         private unsafe void Release()
         {
             if (_ptr != null)
             {
                 Module1.FreeNativeBuffer((void*)_ptr);
+                _ptr = null;
             }
         }
 
@@ -144,14 +145,15 @@ namespace msclr.interop
         }
 
         /// <summary>
-        /// The HGlobal block is freed on both dispose paths, so the native side must stop using the
-        /// pointer before disposal.
+        /// The HGlobal block is freed on both dispose paths, once, so the native side must stop
+        /// using the pointer before disposal.
         /// </summary>
         private void Release()
         {
             if (_ip != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(_ip);
+                _ip = IntPtr.Zero;
             }
         }
 
