@@ -31,7 +31,7 @@ internal partial class Module1
 	
 	internal unsafe static void ConstructMessage(std.NativeAllocator* static_object, MiaouMsg* _Ptr, MiaouMsg* _Val)
 	{
-		axj((MiaouMsg*)_Ptr, (MiaouMsg*)_Val);
+		CopyConstructMessage((MiaouMsg*)_Ptr, (MiaouMsg*)_Val);
 	}
 	
 	/// <summary>
@@ -70,7 +70,7 @@ internal partial class Module1
 	{
 		MiaouMsg* local1 = (MiaouMsg*)0;
 		
-		local1 = (MiaouMsg*)axk((MiaouMsg*)_First, (MiaouMsg*)_Last, (MiaouMsg*)_Dest, (std.NativeAllocator*)_Al);
+		local1 = (MiaouMsg*)CopyConstructMessages((MiaouMsg*)_First, (MiaouMsg*)_Last, (MiaouMsg*)_Dest, (std.NativeAllocator*)_Al);
 		return local1;
 	}
 	
@@ -160,7 +160,7 @@ internal partial class Module1
 	
 	/// <summary>
 	/// Shares the byte at 48 with IsRoomHidden. The result is true only when that byte is set and
-	/// azt returns true for the string at 52, i.e. no password is stored for the room yet.
+	/// the string at 52 is empty, i.e. no password is stored for the room yet.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool RoomRequiresPassword(CSipRoom* self)
@@ -169,7 +169,7 @@ internal partial class Module1
 		
 		if (*((byte*)self + 48) != 0)
 		{
-			if (azt((std.NativeString*)((byte*)self + 52)))
+			if (IsNativeStringEmpty((std.NativeString*)((byte*)self + 52)))
 			{
 				local1 = 1;
 			}
@@ -199,7 +199,7 @@ internal partial class Module1
 	
 	internal unsafe static void SetRoomPassword(CSipRoom* self, std.NativeString* pw)
 	{
-		azr((std.NativeString*)((byte*)self + 52), pw);
+		AssignNativeString((std.NativeString*)((byte*)self + 52), pw);
 	}
 	
 	internal unsafe static std.NativeString* GetRoomListTitle(CSipRoomList* self)
@@ -273,18 +273,18 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void SetShellCredentials(CSipShell* self, std.NativeString* user, std.NativeString* pass)
 	{
-		azr((std.NativeString*)((byte*)self + 232), user);
-		azr((std.NativeString*)((byte*)self + 260), pass);
+		AssignNativeString((std.NativeString*)((byte*)self + 232), user);
+		AssignNativeString((std.NativeString*)((byte*)self + 260), pass);
 	}
 	
 	internal unsafe static void SetShellTag(CSipShell* self, std.NativeString* tag)
 	{
-		azr((std.NativeString*)((byte*)self + 288), tag);
+		AssignNativeString((std.NativeString*)((byte*)self + 288), tag);
 	}
 	
 	internal unsafe static void SetShellName(CSipShell* self, std.NativeString* name)
 	{
-		azr((std.NativeString*)((byte*)self + 316), name);
+		AssignNativeString((std.NativeString*)((byte*)self + 316), name);
 	}
 	
 	internal unsafe static CSipRoomList* GetShellRoomList(CSipShell* self)
@@ -307,7 +307,7 @@ internal partial class Module1
 	{
 		CSipRoom* local1 = (CSipRoom*)0;
 		
-		local1 = (CSipRoom*)bgh((CSipRoomList*)((byte*)self + 348), (std.NativeString*)roomName);
+		local1 = (CSipRoom*)FindRoomByName((CSipRoomList*)((byte*)self + 348), (std.NativeString*)roomName);
 		return local1;
 	}
 	
@@ -322,7 +322,7 @@ internal partial class Module1
 	
 	internal unsafe static void SetShellFilePath(CSipShellMiaou* self, CFilePath* path)
 	{
-		bev((CFilePath*)((byte*)self + 996), path);
+		AssignFilePath((CFilePath*)((byte*)self + 996), path);
 	}
 	
 	internal unsafe static MiaouMsgStash* GetShellMessageStash(CSipShellMiaou* self)
@@ -414,7 +414,7 @@ internal partial class Module1
 	{
 		string local1 = null;
 		
-		local1 = ays(azk(_from_obj), bfm(_from_obj));
+		local1 = ToManagedString(GetNativeStringText(_from_obj), GetNativeStringLength(_from_obj));
 		return local1;
 	}
 	
@@ -424,7 +424,7 @@ internal partial class Module1
 		
 		// Fills the caller-owned _Result and returns that same pointer. GetVectorEnd does the same
 		// with the word at offset 24.
-		alz((std.SizedContainer.const_iterator*)_Result, *(int*)aju(self), (std.SizedContainer*)self);
+		InitSizedContainerIterator((std.SizedContainer.const_iterator*)_Result, *(int*)GetSizedContainerBeginWord(self), (std.SizedContainer*)self);
 		local1 = _Result;
 		return local1;
 	}
@@ -433,7 +433,7 @@ internal partial class Module1
 	{
 		std.SizedContainer.const_iterator* local1 = (std.SizedContainer.const_iterator*)0;
 		
-		alz((std.SizedContainer.const_iterator*)_Result, *(int*)((byte*)self + 24), (std.SizedContainer*)self);
+		InitSizedContainerIterator((std.SizedContainer.const_iterator*)_Result, *(int*)((byte*)self + 24), (std.SizedContainer*)self);
 		local1 = _Result;
 		return local1;
 	}
@@ -442,28 +442,28 @@ internal partial class Module1
 	{
 		std.TreeMap.const_iterator* local1 = (std.TreeMap.const_iterator*)0;
 		
-		amf((std.TreeMap.const_iterator*)_Result, *(int*)akg(self), (std.TreeMap*)self);
+		InitTreeMapIterator((std.TreeMap.const_iterator*)_Result, *(int*)GetTreeMapHeadWord(self), (std.TreeMap*)self);
 		local1 = _Result;
 		return local1;
 	}
 	
 	/// <summary>
-	/// std.ln holds a single char pointer in its first 4 bytes.
+	/// std.CharBuffer holds a single char pointer in its first 4 bytes.
 	/// </summary>
-	internal unsafe static std.ln* SetCharBufferPointer(std.ln* self, char* _Ptr)
+	internal unsafe static std.CharBuffer* SetCharBufferPointer(std.CharBuffer* self, char* _Ptr)
 	{
 		*(int*)self = (int)_Ptr;
-		return (std.ln*)self;
+		return (std.CharBuffer*)self;
 	}
 	
-	internal unsafe static void FreeCharBuffer(std.ln* self)
+	internal unsafe static void FreeCharBuffer(std.CharBuffer* self)
 	{
 		// Leaves the stored pointer in place, so the buffer must not be read or freed through it
 		// again.
 		delete(*(int*)self);
 	}
 	
-	internal unsafe static char* GetCharBufferPointer(std.ln* self)
+	internal unsafe static char* GetCharBufferPointer(std.CharBuffer* self)
 	{
 		char* local1 = (char*)0;
 		
@@ -490,14 +490,14 @@ internal partial class Module1
 			_invalid_parameter_noinfo();
 		}
 		
-		if (*(int*)((byte*)self + 4) == *(int*)((byte*)auj((std._Iterator_base_aux*)self) + 24))
+		if (*(int*)((byte*)self + 4) == *(int*)((byte*)GetIteratorContainer((std._Iterator_base_aux*)self) + 24))
 		{
 			_invalid_parameter_noinfo();
 		}
 		
 		std.RoomSlot* local1 = (std.RoomSlot*)0;
 		
-		local1 = (std.RoomSlot*)amz(*(int*)((byte*)self + 4));
+		local1 = (std.RoomSlot*)WordToPointer(*(int*)((byte*)self + 4));
 		return (std.RoomSlot*)local1;
 	}
 	

@@ -24,16 +24,16 @@ namespace Miaou.Tests
             std.NativeString* text = (std.NativeString*)Zeroed(28);
             using (marshal_context context = new marshal_context())
             {
-                global::Module1.azr(text, context.marshal_as("héllo €"));
+                global::Module1.AssignNativeString(text, context.marshal_as("héllo €"));
             }
             Assert.Equal("héllo €", global::Module1.ToManagedString(text));
-            Assert.Equal(10u, global::Module1.bfm(text));
+            Assert.Equal(10u, global::Module1.GetNativeStringLength(text));
             using (marshal_context context = new marshal_context())
             {
-                global::Module1.azi(text, context.marshal_as(""));
+                global::Module1.AssignNativeString(text, context.marshal_as(""));
             }
-            Assert.True(global::Module1.azt(text));
-            Assert.True(global::Module1.azk(text) == null);
+            Assert.True(global::Module1.IsNativeStringEmpty(text));
+            Assert.True(global::Module1.GetNativeStringText(text) == null);
             Assert.Equal("", global::Module1.ToManagedString(text));
 
             // Disposing twice, as IDisposable allows, frees each block once.
@@ -64,14 +64,14 @@ namespace Miaou.Tests
             byte* records = Zeroed(4 * 104);
             using (marshal_context context = new marshal_context())
             {
-                global::Module1.azr(global::Module1.GetMessageText(Slot(records, 0)), context.marshal_as("one"));
-                global::Module1.azr(global::Module1.GetMessageText(Slot(records, 1)), context.marshal_as("two"));
+                global::Module1.AssignNativeString(global::Module1.GetMessageText(Slot(records, 0)), context.marshal_as("one"));
+                global::Module1.AssignNativeString(global::Module1.GetMessageText(Slot(records, 1)), context.marshal_as("two"));
             }
             *(int*)(records + 8) = (int)MiaouMsgType.Value.ePage;
             global::MiaouMsg* end = global::Module1.CopyMessagesChecked(Slot(records, 0), Slot(records, 2), Slot(records, 2), null,
                 new std._Undefined_move_tag(), new std._Range_checked_iterator_tag());
             Assert.True(end == Slot(records, 4));
-            global::Module1.aet(Slot(records, 0));
+            global::Module1.DestroyMessage(Slot(records, 0));
             Assert.Equal("one", TextOf(records, 2));
             Assert.Equal(MiaouMsgType.Value.ePage, global::Module1.GetMessageType(Slot(records, 2)));
 

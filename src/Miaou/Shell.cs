@@ -65,7 +65,7 @@ namespace Miaou
         {
             using (marshal_context context = new marshal_context())
             {
-                global::Module1.azr(target, context.marshal_as(value));
+                global::Module1.AssignNativeString(target, context.marshal_as(value));
             }
         }
 
@@ -105,7 +105,7 @@ namespace Miaou
 
         internal static unsafe void SetShellPageTarget(CSipShell* self, std.NativeString* user)
         {
-            global::Module1.azr((std.NativeString*)((byte*)self + PageTargetOffset), user);
+            global::Module1.AssignNativeString((std.NativeString*)((byte*)self + PageTargetOffset), user);
         }
 
         internal static unsafe void SetAutoRoomInfo(CSipShellMiaou* self, bool on)
@@ -188,7 +188,7 @@ namespace Miaou
             Release(self, PendingBytesOffset);
             *((byte*)self + ConnectedOffset) = 0;
             *((byte*)self + LoggedInOffset) = 0;
-            global::Module1.azj(GetShellRoomName(self));
+            global::Module1.DestroyNativeString(GetShellRoomName(self));
         }
 
         private static unsafe void Drop(CSipShell* self, string reason)
@@ -222,10 +222,10 @@ namespace Miaou
         {
             string line = "JOIN " + global::Module1.ToManagedString(roomName);
             CSipRoom* room = global::Module1.FindShellRoom(self, roomName);
-            if (room != null && !global::Module1.azt(global::Module1.GetRoomPassword(room)))
+            if (room != null && !global::Module1.IsNativeStringEmpty(global::Module1.GetRoomPassword(room)))
             {
                 line += " " + global::Module1.ToManagedString(global::Module1.GetRoomPassword(room));
-                global::Module1.azj(global::Module1.GetRoomPassword(room));
+                global::Module1.DestroyNativeString(global::Module1.GetRoomPassword(room));
             }
             SendLine(self, line);
         }
@@ -354,7 +354,7 @@ namespace Miaou
                     }
                     break;
                 case "LEFT":
-                    global::Module1.azj(GetShellRoomName(self));
+                    global::Module1.DestroyNativeString(GetShellRoomName(self));
                     Report(self, ShellEvent.Value.eIExitedRoom, MiaouMsgType.Value.eNotice, "", rest, "You left " + rest);
                     break;
                 case "JOINED":
@@ -399,7 +399,7 @@ namespace Miaou
             {
                 foreach (int offset in strings)
                 {
-                    global::Module1.azj((std.NativeString*)(old + i * size + offset));
+                    global::Module1.DestroyNativeString((std.NativeString*)(old + i * size + offset));
                 }
             }
             Marshal.FreeHGlobal((IntPtr)old);
@@ -440,7 +440,7 @@ namespace Miaou
             }
             finally
             {
-                global::Module1.aet(record);
+                global::Module1.DestroyMessage(record);
                 Marshal.FreeHGlobal((IntPtr)record);
             }
         }

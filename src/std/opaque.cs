@@ -61,7 +61,7 @@ namespace std
 	}
 
 	[NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB, StructLayout(LayoutKind.Sequential, Size = 4), UnsafeValueType]
-	internal struct ln
+	internal struct CharBuffer
 	{
 	}
 
