@@ -12,12 +12,12 @@ internal struct HiString
 	[SpecialName]
 	public unsafe static void AssignFrom(HiString* self, HiString* _Right)
 	{
-		Module1.AssignHiString((HiString*)self, (HiString*)_Right);
+		Module1.AssignHiString(self, _Right);
 	}
 	
 	[SpecialName]
 	public unsafe static void Destroy(HiString* self)
 	{
-		Module1.DestroyHiString((HiString*)self);
+		Module1.DestroyHiString(self);
 	}
 }

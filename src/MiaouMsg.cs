@@ -12,12 +12,12 @@ public struct MiaouMsg
 	[SpecialName]
 	public unsafe static void AssignFrom(MiaouMsg* self, MiaouMsg* _Right)
 	{
-		Module1.CopyMsg((MiaouMsg*)self, (MiaouMsg*)_Right);
+		Module1.CopyMsg(self, _Right);
 	}
 	
 	[SpecialName]
 	public unsafe static void Destroy(MiaouMsg* self)
 	{
-		Module1.DestroyMessage((MiaouMsg*)self);
+		Module1.DestroyMessage(self);
 	}
 }

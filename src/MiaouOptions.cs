@@ -307,18 +307,7 @@ public class MiaouOptions
 	[return: MarshalAs(UnmanagedType.U1)]
 	public bool UserAndPassSet()
 	{
-		bool result;
-		
 		// Both must be non-empty; whitespace counts as content.
-		if (mUsername.Length > 0 && mPassword.Length > 0)
-		{
-			result = true;
-		}
-		else
-		{
-			result = false;
-		}
-		
-		return result;
+		return mUsername.Length > 0 && mPassword.Length > 0;
 	}
 }

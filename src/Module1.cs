@@ -12,9 +12,9 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void FillMessageRange(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Val)
 	{
-		while ((_First != _Last))
+		while (_First != _Last)
 		{
-			CopyMsg(_First, (MiaouMsg*)_Val);
+			CopyMsg(_First, _Val);
 			_First = (MiaouMsg*)((byte*)_First + 104);
 		}
 	}
@@ -24,14 +24,12 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static std._Undefined_move_tag GetMoveTag(MiaouMsg** static_object)
 	{
-		std._Undefined_move_tag local1 = new std._Undefined_move_tag(); local1 = default(std._Undefined_move_tag);
-		
-		return local1;
+		return default(std._Undefined_move_tag);
 	}
 	
 	internal unsafe static void ConstructMessage(std.NativeAllocator* static_object, MiaouMsg* _Ptr, MiaouMsg* _Val)
 	{
-		CopyConstructMessage((MiaouMsg*)_Ptr, (MiaouMsg*)_Val);
+		CopyConstructMessage(_Ptr, _Val);
 	}
 	
 	/// <summary>
@@ -40,10 +38,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static MiaouMsg* DereferenceIterator(MiaouMsg** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
 	{
-		MiaouMsg* local1 = (MiaouMsg*)0;
-		
-		local1 = (MiaouMsg*)*(int*)_It;
-		return local1;
+		return (MiaouMsg*)*(int*)_It;
 	}
 	
 	/// <summary>
@@ -53,25 +48,19 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static MiaouMsg* CopyMessages(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
 	{
-		while ((_First != _Last))
+		while (_First != _Last)
 		{
-			CopyMsg(_Dest, (MiaouMsg*)_First);
+			CopyMsg(_Dest, _First);
 			_First = (MiaouMsg*)((byte*)_First + 104);
 			_Dest = (MiaouMsg*)((byte*)_Dest + 104);
 		}
 		
-		MiaouMsg* local1 = (MiaouMsg*)0;
-		
-		local1 = (MiaouMsg*)_Dest;
-		return local1;
+		return _Dest;
 	}
 	
 	internal unsafe static MiaouMsg* CopyMessagesChecked(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Dest, std.NativeAllocator* _Al, std._Undefined_move_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
 	{
-		MiaouMsg* local1 = (MiaouMsg*)0;
-		
-		local1 = (MiaouMsg*)CopyConstructMessages((MiaouMsg*)_First, (MiaouMsg*)_Last, (MiaouMsg*)_Dest, (std.NativeAllocator*)_Al);
-		return local1;
+		return CopyConstructMessages(_First, _Last, _Dest, _Al);
 	}
 	
 	/// <summary>
@@ -81,36 +70,27 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static MiaouMsg* CopyMessagesBackward(MiaouMsg* _First, MiaouMsg* _Last, MiaouMsg* _Dest, std.forward_iterator_tag __unnamed003, std._Nonscalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
 	{
-		MiaouMsg* local1 = (MiaouMsg*)0;
-		
 		while (_First != _Last)
 		{
 			_Last = (MiaouMsg*)((byte*)_Last - 104);
 			_Dest = (MiaouMsg*)((byte*)_Dest - 104);
-			CopyMsg(_Dest, (MiaouMsg*)_Last);
+			CopyMsg(_Dest, _Last);
 		}
 		
-		local1 = (MiaouMsg*)_Dest;
-		return local1;
+		return _Dest;
 	}
 	
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool GetMessageFlag(MiaouMsg* self)
 	{
-		bool local1 = new bool(); local1 = default(bool);
-		
 		// Each field below is read at a fixed byte offset into the 104-byte native record, so the
 		// offsets must change together with that layout.
-		local1 = *((byte*)self + 100) != 0;
-		return local1;
+		return *((byte*)self + 100) != 0;
 	}
 	
 	internal unsafe static MiaouMsgType.Value GetMessageType(MiaouMsg* self)
 	{
-		MiaouMsgType.Value local1 = new MiaouMsgType.Value(); local1 = default(MiaouMsgType.Value);
-		
-		local1 = unchecked((MiaouMsgType.Value)(*(int*)((byte*)self + 8)));
-		return (MiaouMsgType.Value)local1;
+		return (MiaouMsgType.Value)(*(int*)((byte*)self + 8));
 	}
 	
 	/// <summary>
@@ -119,43 +99,28 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static std.NativeString* GetMessageSenderName(MiaouMsg* self)
 	{
-		std.NativeString* local1 = (std.NativeString*)0;
-		
-		local1 = (std.NativeString*)((byte*)self + 12);
-		return local1;
+		return (std.NativeString*)((byte*)self + 12);
 	}
 	
 	internal unsafe static std.NativeString* GetMessageRoomName(MiaouMsg* self)
 	{
-		std.NativeString* local1 = (std.NativeString*)0;
-		
-		local1 = (std.NativeString*)((byte*)self + 40);
-		return local1;
+		return (std.NativeString*)((byte*)self + 40);
 	}
 	
 	internal unsafe static std.NativeString* GetMessageText(MiaouMsg* self)
 	{
-		std.NativeString* local1 = (std.NativeString*)0;
-		
-		local1 = (std.NativeString*)((byte*)self + 68);
-		return local1;
+		return (std.NativeString*)((byte*)self + 68);
 	}
 	
 	internal unsafe static int GetMessageSequence(MiaouMsg* self)
 	{
-		int local1 = new int(); local1 = default(int);
-		
-		local1 = *(int*)((byte*)self + 96);
-		return local1;
+		return *(int*)((byte*)self + 96);
 	}
 	
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsRoomHidden(CSipRoom* self)
 	{
-		bool local1 = new bool(); local1 = default(bool);
-		
-		local1 = *((byte*)self + 48) != 0;
-		return local1;
+		return *((byte*)self + 48) != 0;
 	}
 	
 	/// <summary>
@@ -165,36 +130,12 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool RoomRequiresPassword(CSipRoom* self)
 	{
-		int local1 = 0;
-		
-		if (*((byte*)self + 48) != 0)
-		{
-			if (IsNativeStringEmpty((std.NativeString*)((byte*)self + 52)))
-			{
-				local1 = 1;
-			}
-			else
-			{
-				local1 = 0;
-			}
-		}
-		else
-		{
-			local1 = 0;
-		}
-		
-		bool local2 = new bool(); local2 = default(bool);
-		
-		local2 = local1 != 0;
-		return local2;
+		return *((byte*)self + 48) != 0 && IsNativeStringEmpty((std.NativeString*)((byte*)self + 52));
 	}
 	
 	internal unsafe static std.NativeString* GetRoomPassword(CSipRoom* self)
 	{
-		std.NativeString* local1 = (std.NativeString*)0;
-		
-		local1 = (std.NativeString*)((byte*)self + 52);
-		return local1;
+		return (std.NativeString*)((byte*)self + 52);
 	}
 	
 	internal unsafe static void SetRoomPassword(CSipRoom* self, std.NativeString* pw)
@@ -204,67 +145,38 @@ internal partial class Module1
 	
 	internal unsafe static std.NativeString* GetRoomListTitle(CSipRoomList* self)
 	{
-		std.NativeString* local1 = (std.NativeString*)0;
-		
-		local1 = (std.NativeString*)((byte*)self + 120);
-		return local1;
+		return (std.NativeString*)((byte*)self + 120);
 	}
 	
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsUserActive(CSipUser* self)
 	{
-		bool local1 = new bool(); local1 = default(bool);
-		
 		// IsUserStatusOnline compares this same int at offset 40 directly with 1 instead of going
 		// through IsUserStatusValid.
-		local1 = IsUserStatusValid(unchecked((UserStatus.Value)(*(int*)((byte*)self + 40))));
-		return local1;
+		return IsUserStatusValid((UserStatus.Value)(*(int*)((byte*)self + 40)));
 	}
 	
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsUserStatusOnline(CSipUser* self)
 	{
-		int local1 = 0;
-		
-		if (*(int*)((byte*)self + 40) == 1)
-		{
-			local1 = 1;
-		}
-		else
-		{
-			local1 = 0;
-		}
-		
-		bool local2 = new bool(); local2 = default(bool);
-		
-		local2 = local1 != 0;
-		return local2;
+		return *(int*)((byte*)self + 40) == 1;
 	}
 	
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsUserIgnored(CSipUser* self)
 	{
-		bool local1 = new bool(); local1 = default(bool);
-		
-		local1 = *((byte*)self + 128) != 0;
-		return local1;
+		return *((byte*)self + 128) != 0;
 	}
 	
 	internal unsafe static int SendMessage(HWND__* hWnd, uint Msg, uint wParam, int lParam)
 	{
-		int local1 = 0;
-		
-		local1 = SendMessageW((HWND__*)hWnd, (uint)Msg, (uint)wParam, (int)lParam);
-		return local1;
+		return SendMessageW(hWnd, Msg, wParam, lParam);
 	}
 	
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsShellConnected(CSipShell* self)
 	{
-		bool local1 = new bool(); local1 = default(bool);
-		
-		local1 = *((byte*)self + 344) != 0;
-		return local1;
+		return *((byte*)self + 344) != 0;
 	}
 	
 	/// <summary>
@@ -289,26 +201,17 @@ internal partial class Module1
 	
 	internal unsafe static CSipRoomList* GetShellRoomList(CSipShell* self)
 	{
-		CSipRoomList* local1 = (CSipRoomList*)0;
-		
-		local1 = (CSipRoomList*)((byte*)self + 348);
-		return local1;
+		return (CSipRoomList*)((byte*)self + 348);
 	}
 	
 	internal unsafe static CSipUserList* GetShellUserList(CSipShell* self)
 	{
-		CSipUserList* local1 = (CSipUserList*)0;
-		
-		local1 = (CSipUserList*)((byte*)self + 496);
-		return local1;
+		return (CSipUserList*)((byte*)self + 496);
 	}
 	
 	internal unsafe static CSipRoom* FindShellRoom(CSipShell* self, std.NativeString* roomName)
 	{
-		CSipRoom* local1 = (CSipRoom*)0;
-		
-		local1 = (CSipRoom*)FindRoomByName((CSipRoomList*)((byte*)self + 348), (std.NativeString*)roomName);
-		return local1;
+		return FindRoomByName((CSipRoomList*)((byte*)self + 348), roomName);
 	}
 	
 	/// <summary>
@@ -327,10 +230,7 @@ internal partial class Module1
 	
 	internal unsafe static MiaouMsgStash* GetShellMessageStash(CSipShellMiaou* self)
 	{
-		MiaouMsgStash* local1 = (MiaouMsgStash*)0;
-		
-		local1 = (MiaouMsgStash*)((byte*)self + 952);
-		return local1;
+		return (MiaouMsgStash*)((byte*)self + 952);
 	}
 	
 	/// <summary>
@@ -355,10 +255,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IsShellMiaouBusyFlag(CSipShellMiaou* self)
 	{
-		bool local1 = new bool(); local1 = default(bool);
-		
-		local1 = *((byte*)self + 985) != 0;
-		return local1;
+		return *((byte*)self + 985) != 0;
 	}
 	
 	/// <summary>
@@ -368,26 +265,19 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static uint GetWideLength(sbyte* _str, uint _count)
 	{
-		uint local1 = 0;
-		
-		local1 = 0;
-		if (_count > 2147483647)
+		if (_count > int.MaxValue)
 		{
 			throw new ArgumentOutOfRangeException("Size of string exceeds INT_MAX.");
 		}
 		
-		local1 = (uint)MultiByteToWideChar((uint)3, (uint)0, (sbyte*)_str, (int)_count, (char*)0, (int)0);
+		uint length = (uint)MultiByteToWideChar(3, 0, _str, (int)_count, null, 0);
 		// A zero result counts as failure only when there was input, so an empty source yields 1.
-		if (local1 == 0 && _count != 0)
+		if (length == 0 && _count != 0)
 		{
 			throw new ArgumentException("Conversion from MultiByte to WideChar failed.  Please check the content of the string and/or locale settings.");
 		}
 		
-		local1 += 1;
-		uint local2 = new uint(); local2 = default(uint);
-		
-		local2 = local1;
-		return local2;
+		return length + 1;
 	}
 	
 	/// <summary>
@@ -396,55 +286,43 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ConvertToWide(char* _dest, uint _size, sbyte* _src, uint _count)
 	{
-		if (_size > 2147483647 || _count > 2147483647)
+		if (_size > int.MaxValue || _count > int.MaxValue)
 		{
 			throw new ArgumentOutOfRangeException("Size of string exceeds INT_MAX.");
 		}
 		
-		uint local1 = (uint)MultiByteToWideChar((uint)3, (uint)0, (sbyte*)_src, (int)_count, (char*)_dest, (int)_size);
-		if (local1 >= _size || (local1 == 0 && _size != 1))
+		uint length = (uint)MultiByteToWideChar(3, 0, _src, (int)_count, _dest, (int)_size);
+		if (length >= _size || (length == 0 && _size != 1))
 		{
 			throw new ArgumentException("Conversion from MultiByte to WideChar failed.  Please check the content of the string and/or locale settings.");
 		}
 		
-		*(short*)((byte*)_dest + (local1 << 1)) = (short)0;
+		_dest[length] = '\0';
 	}
 	
 	internal unsafe static string ToManagedString(std.NativeString* _from_obj)
 	{
-		string local1 = null;
-		
-		local1 = ToManagedString(GetNativeStringText(_from_obj), GetNativeStringLength(_from_obj));
-		return local1;
+		return ToManagedString(GetNativeStringText(_from_obj), GetNativeStringLength(_from_obj));
 	}
 	
 	internal unsafe static std.SizedContainer.const_iterator* GetVectorBegin(std.SizedContainer* self, std.SizedContainer.const_iterator* _Result)
 	{
-		std.SizedContainer.const_iterator* local1 = (std.SizedContainer.const_iterator*)0;
-		
 		// Fills the caller-owned _Result and returns that same pointer. GetVectorEnd does the same
 		// with the word at offset 24.
-		InitSizedContainerIterator((std.SizedContainer.const_iterator*)_Result, *(int*)GetSizedContainerBeginWord(self), (std.SizedContainer*)self);
-		local1 = _Result;
-		return local1;
+		InitSizedContainerIterator(_Result, *(int*)GetSizedContainerBeginWord(self), self);
+		return _Result;
 	}
 	
 	internal unsafe static std.SizedContainer.const_iterator* GetVectorEnd(std.SizedContainer* self, std.SizedContainer.const_iterator* _Result)
 	{
-		std.SizedContainer.const_iterator* local1 = (std.SizedContainer.const_iterator*)0;
-		
-		InitSizedContainerIterator((std.SizedContainer.const_iterator*)_Result, *(int*)((byte*)self + 24), (std.SizedContainer*)self);
-		local1 = _Result;
-		return local1;
+		InitSizedContainerIterator(_Result, *(int*)((byte*)self + 24), self);
+		return _Result;
 	}
 	
 	internal unsafe static std.TreeMap.const_iterator* GetDequeBegin(std.TreeMap* self, std.TreeMap.const_iterator* _Result)
 	{
-		std.TreeMap.const_iterator* local1 = (std.TreeMap.const_iterator*)0;
-		
-		InitTreeMapIterator((std.TreeMap.const_iterator*)_Result, *(int*)GetTreeMapHeadWord(self), (std.TreeMap*)self);
-		local1 = _Result;
-		return local1;
+		InitTreeMapIterator(_Result, *(int*)GetTreeMapHeadWord(self), self);
+		return _Result;
 	}
 	
 	/// <summary>
@@ -453,7 +331,7 @@ internal partial class Module1
 	internal unsafe static std.CharBuffer* SetCharBufferPointer(std.CharBuffer* self, char* _Ptr)
 	{
 		*(int*)self = (int)_Ptr;
-		return (std.CharBuffer*)self;
+		return self;
 	}
 	
 	internal unsafe static void FreeCharBuffer(std.CharBuffer* self)
@@ -465,18 +343,12 @@ internal partial class Module1
 	
 	internal unsafe static char* GetCharBufferPointer(std.CharBuffer* self)
 	{
-		char* local1 = (char*)0;
-		
-		local1 = (char*)*(int*)self;
-		return local1;
+		return (char*)*(int*)self;
 	}
 	
 	internal unsafe static std.RoomSlot* GetIteratorElement(std.SizedContainer.const_iterator* self)
 	{
-		std.RoomSlot* local1 = (std.RoomSlot*)0;
-		
-		local1 = (std.RoomSlot*)GetCheckedIteratorElement((std.SizedContainer.const_iterator*)self);
-		return (std.RoomSlot*)local1;
+		return GetCheckedIteratorElement(self);
 	}
 	
 	/// <summary>
@@ -495,10 +367,7 @@ internal partial class Module1
 			_invalid_parameter_noinfo();
 		}
 		
-		std.RoomSlot* local1 = (std.RoomSlot*)0;
-		
-		local1 = (std.RoomSlot*)WordToPointer(*(int*)((byte*)self + 4));
-		return (std.RoomSlot*)local1;
+		return (std.RoomSlot*)WordToPointer(*(int*)((byte*)self + 4));
 	}
 	
 	/// <summary>

@@ -57,20 +57,14 @@ namespace Miaou
 		
 		public MiaouOptions GetOptions()
 		{
-			MiaouOptions result = mOptions;
-			return result;
+			return mOptions;
 		}
 		
 		private void DisposeComponents()
 		{
 			if (this.components != null)
 			{
-				IDisposable disposable = this.components;
-				
-				if (disposable != null)
-				{
-					disposable.Dispose();
-				}
+				this.components.Dispose();
 			}
 		}
 		

@@ -16,7 +16,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeString* self, NativeString* _Right)
 		{
-			Module1.AssignNativeString((NativeString*)self, (NativeString*)_Right);
+			Module1.AssignNativeString(self, _Right);
 		}
 		
 		/// <summary>
@@ -25,7 +25,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void Destroy(NativeString* self)
 		{
-			Module1.DestroyNativeString((NativeString*)self);
+			Module1.DestroyNativeString(self);
 		}
 	}
 	
@@ -39,7 +39,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeCopyValue* self, NativeCopyValue* _Value)
 		{
-			Module1.AssignCopyValue((NativeCopyValue*)self, (NativeCopyValue*)_Value);
+			Module1.AssignCopyValue(self, _Value);
 		}
 	}
 	
@@ -49,7 +49,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeVectorBase* self, NativeVectorBase* _Right)
 		{
-			Module1.AssignVectorBase((NativeVectorBase*)self, (NativeVectorBase*)_Right);
+			Module1.AssignVectorBase(self, _Right);
 		}
 	}
 	
@@ -59,7 +59,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeMapBase* self, NativeMapBase* _Bxty)
 		{
-			Module1.AssignMapBase((NativeMapBase*)self, (NativeMapBase*)_Bxty);
+			Module1.AssignMapBase(self, _Bxty);
 		}
 	}
 	
@@ -69,7 +69,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeSetBase* self, NativeSetBase* _Bxty)
 		{
-			Module1.AssignSetBase((NativeSetBase*)self, (NativeSetBase*)_Bxty);
+			Module1.AssignSetBase(self, _Bxty);
 		}
 	}
 	
@@ -79,7 +79,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeDequeBase* self, NativeDequeBase* _Bxty)
 		{
-			Module1.AssignDequeBase((NativeDequeBase*)self, (NativeDequeBase*)_Bxty);
+			Module1.AssignDequeBase(self, _Bxty);
 		}
 	}
 	
@@ -89,7 +89,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeAllocator* self, NativeAllocator* _Right)
 		{
-			Module1.AssignMsgAllocator((NativeAllocator*)self, (NativeAllocator*)_Right);
+			Module1.AssignMsgAllocator(self, _Right);
 		}
 	}
 	
@@ -99,7 +99,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativePairBase* self, NativePairBase* _Right)
 		{
-			Module1.AssignPairBase((NativePairBase*)self, (NativePairBase*)_Right);
+			Module1.AssignPairBase(self, _Right);
 		}
 	}
 	
@@ -109,7 +109,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeTreeBase* self, NativeTreeBase* _Right)
 		{
-			Module1.AssignTreeBase((NativeTreeBase*)self, (NativeTreeBase*)_Right);
+			Module1.AssignTreeBase(self, _Right);
 		}
 	}
 	
@@ -119,7 +119,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeListBase* self, NativeListBase* _Right)
 		{
-			Module1.AssignListBase((NativeListBase*)self, (NativeListBase*)_Right);
+			Module1.AssignListBase(self, _Right);
 		}
 	}
 	
@@ -129,7 +129,7 @@ namespace std
 		[SpecialName]
 		public unsafe static void AssignFrom(NativeSharedPointer* self, NativeSharedPointer* _Right)
 		{
-			Module1.AssignSharedPointer((NativeSharedPointer*)self, (NativeSharedPointer*)_Right);
+			Module1.AssignSharedPointer(self, _Right);
 		}
 	}
 }
