@@ -91,7 +91,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void CopyConstructMessage(MiaouMsg* _Ptr, MiaouMsg* _Val)
 	{
-		ZeroBytes((byte*)_Ptr, 104);
+		ZeroBytes((byte*)_Ptr, sizeof(MiaouMsg));
 		CopyMsg(_Ptr, _Val);
 	}
 	
@@ -119,7 +119,7 @@ internal partial class Module1
 	internal unsafe static void AssignHiString(HiString* self, HiString* _Right)
 	{
 		AssignNativeString((std.NativeString*)self, (std.NativeString*)_Right);
-		Buffer.MemoryCopy((byte*)_Right + 28, (byte*)self + 28, 16, 16);
+		Buffer.MemoryCopy((byte*)_Right + sizeof(std.NativeString), (byte*)self + sizeof(std.NativeString), 16, 16);
 	}
 	
 	internal unsafe static void DestroyHiString(HiString* self)
@@ -148,12 +148,12 @@ internal partial class Module1
 	
 	internal unsafe static CSipRoom* GetRoomAt(CSipRoomList* self, int index)
 	{
-		return (CSipRoom*)(*(byte**)((byte*)self + 4) + index * 80);
+		return (CSipRoom*)(*(byte**)((byte*)self + 4) + index * sizeof(CSipRoom));
 	}
 	
 	internal unsafe static CSipUser* GetUserAt(std.UserVector* self, int index)
 	{
-		return (CSipUser*)(*(byte**)self + index * 132);
+		return (CSipUser*)(*(byte**)self + index * sizeof(CSipUser));
 	}
 	
 	/// <summary>

@@ -321,7 +321,7 @@ namespace Miaou
                 case "ROOMS":
                     string[] rooms = rest.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     CSipRoomList* roomList = global::Module1.GetShellRoomList(self);
-                    ReplaceRecords((byte*)roomList + 4, rooms.Length, 80, 0, 52);
+                    ReplaceRecords((byte*)roomList + 4, rooms.Length, sizeof(CSipRoom), 0, 52);
                     for (int i = 0; i < rooms.Length; i++)
                     {
                         string[] room = rooms[i].Split(':');
@@ -335,7 +335,7 @@ namespace Miaou
                 case "USERS":
                     string[] users = rest.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
                     std.UserVector* userVector = (std.UserVector*)((byte*)global::Module1.GetShellUserList(self) + 4);
-                    ReplaceRecords((byte*)userVector, users.Length, 132, 0);
+                    ReplaceRecords((byte*)userVector, users.Length, sizeof(CSipUser), 0);
                     for (int i = 0; i < users.Length; i++)
                     {
                         string[] user = users[i].Split(':');

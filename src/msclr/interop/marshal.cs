@@ -81,10 +81,10 @@ namespace msclr.interop
         public unsafe NativeByteBuffer(sbyte** _to_object, string _from_object)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(_from_object);
-            _ptr = (sbyte*)Marshal.AllocHGlobal(28 + bytes.Length + 1);
-            Marshal.Copy(bytes, 0, (IntPtr)(_ptr + 28), bytes.Length);
-            _ptr[28 + bytes.Length] = 0;
-            *(sbyte**)_ptr = _ptr + 28;
+            _ptr = (sbyte*)Marshal.AllocHGlobal(sizeof(std.NativeString) + bytes.Length + 1);
+            Marshal.Copy(bytes, 0, (IntPtr)(_ptr + sizeof(std.NativeString)), bytes.Length);
+            _ptr[sizeof(std.NativeString) + bytes.Length] = 0;
+            *(sbyte**)_ptr = _ptr + sizeof(std.NativeString);
             *(int*)(_ptr + 8) = bytes.Length;
             *_to_object = _ptr;
         }
