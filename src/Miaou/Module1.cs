@@ -40,7 +40,7 @@ namespace Miaou
 
         #region Message stash functions
 
-        internal static bool IsDuplicateMsg(MiaouMsgStash stash, MiaouMsg msg)
+        internal static bool IsNotDuplicateMsg(MiaouMsgStash stash, MiaouMsg msg)
         {
             int count = stash.Count;
             // True when the stash is empty or the new time is more than 5 past the last entry's; a
